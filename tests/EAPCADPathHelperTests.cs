@@ -1,0 +1,87 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace EAPCADCommonHelper.Tests
+{
+    // These tests share the machine path and the all-users folder, so they sit in one class (never run at
+    // once) and put both back as they found them.
+    public sealed class EAPCADPathHelperTests : IDisposable
+    {
+        private static readonly string m_Caxa = Path.Combine(Directory.GetParent(
+            Environment.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory)).FullName, "Caxa");
+        private static readonly string m_LangFile = m_Caxa + @"\SYDATO EAP Client\1.0\Cfg\Lang.json";
+
+        private readonly bool m_HadCaxa = Directory.Exists(m_Caxa);
+        private readonly string m_OldLangJson = File.Exists(m_LangFile) ? File.ReadAllText(m_LangFile) : null;
+        private readonly string m_OldPath = Environment.GetEnvironmentVariable("path", EnvironmentVariableTarget.Machine);
+        private readonly string m_Temp = Directory.CreateTempSubdirectory().FullName;
+        private readonly string m_Lang = "test-" + Guid.NewGuid().ToString("N");
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("path", m_OldPath, EnvironmentVariableTarget.Machine);
+            Directory.Delete(m_Temp, true);
+            if (!m_HadCaxa)
+            {
+                if (Directory.Exists(m_Caxa))
+                    Directory.Delete(m_Caxa, true);
+                return;
+            }
+            if (Directory.Exists(CfgFolder("")))
+                Directory.Delete(CfgFolder(""), true);
+            DeleteLangJson();
+            if (m_OldLangJson != null)
+                File.WriteAllText(m_LangFile, m_OldLangJson);
+        }
+
+        private static void DeleteLangJson()
+        {
+            if (File.Exists(m_LangFile))
+                File.Delete(m_LangFile);
+        }
+
+        private string CfgFolder(string _appName)
+        {
+            return m_Caxa + @"\SYDATO CAD\cfg\" + m_Lang + @"\" + _appName;
+        }
+
+        private void WriteLangJson()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(m_LangFile));
+            File.WriteAllText(m_LangFile, "{ \"Lang\": \"" + m_Lang + "\" }");
+        }
+
+        [Fact]
+        public void GetFilePathFromEnvSearchesEveryMachinePathFolder()
+        {
+            string first = Directory.CreateDirectory(Path.Combine(m_Temp, "first")).FullName;
+            string second = Directory.CreateDirectory(Path.Combine(m_Temp, "second")).FullName;
+            File.WriteAllText(Path.Combine(first, "a.cfg"), "");
+            File.WriteAllText(Path.Combine(second, "b.cfg"), "");
+            Environment.SetEnvironmentVariable("path", first + @"\;" + second, EnvironmentVariableTarget.Machine);
+
+            var pathHelper = new EAPCADPathHelper();
+            Assert.Equal(first + @"\a.cfg", pathHelper.GetFilePathFromEnv("a.cfg"));
+            Assert.Equal(second + @"\b.cfg", pathHelper.GetFilePathFromEnv("b.cfg"));
+            Assert.Equal("", pathHelper.GetFilePathFromEnv("c.cfg"));
+        }
+
+        [Fact]
+        public void GetCADCfgPathGivesEmptyWithoutLangJson()
+        {
+            DeleteLangJson();
+
+            Assert.Equal("", new EAPCADPathHelper().GetCADCfgPath("App"));
+        }
+
+        [Fact]
+        public void GetCADCfgPathGivesTheAppFolderUnderTheLangFolder()
+        {
+            WriteLangJson();
+            Directory.CreateDirectory(CfgFolder("App"));
+
+            Assert.Equal(CfgFolder("App"), new EAPCADPathHelper().GetCADCfgPath("App"));
+        }
+    }
+}

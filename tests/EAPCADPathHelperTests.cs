@@ -1,11 +1,14 @@
 using System;
 using System.IO;
+using System.Runtime.Versioning;
+using Microsoft.Win32;
 using Xunit;
 
 namespace EAPCADCommonHelper.Tests
 {
     // These tests share the machine path and the all-users folder, so they sit in one class (never run at
     // once) and put both back as they found them.
+    [SupportedOSPlatform("windows")]
     public sealed class EAPCADPathHelperTests : IDisposable
     {
         private static readonly string m_Caxa = Path.Combine(Directory.GetParent(
@@ -14,13 +17,18 @@ namespace EAPCADCommonHelper.Tests
 
         private readonly bool m_HadCaxa = Directory.Exists(m_Caxa);
         private readonly string m_OldLangJson = File.Exists(m_LangFile) ? File.ReadAllText(m_LangFile) : null;
-        private readonly string m_OldPath = Environment.GetEnvironmentVariable("path", EnvironmentVariableTarget.Machine);
+        private static readonly RegistryKey m_MachineEnvironment = Registry.LocalMachine.OpenSubKey(
+            @"System\CurrentControlSet\Control\Session Manager\Environment", true);
+
+        // The machine path as stored, unexpanded and of its own kind, so that it is put back as it was.
+        private readonly object m_OldPath = m_MachineEnvironment.GetValue("path", null, RegistryValueOptions.DoNotExpandEnvironmentNames);
+        private readonly RegistryValueKind m_OldPathKind = m_MachineEnvironment.GetValueKind("path");
         private readonly string m_Temp = Directory.CreateTempSubdirectory().FullName;
         private readonly string m_Lang = "test-" + Guid.NewGuid().ToString("N");
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable("path", m_OldPath, EnvironmentVariableTarget.Machine);
+            m_MachineEnvironment.SetValue("path", m_OldPath, m_OldPathKind);
             Directory.Delete(m_Temp, true);
             if (!m_HadCaxa)
             {

@@ -42,7 +42,7 @@ namespace EAPCADCommonHelper
         public static extern IntPtr GetProcAddress(IntPtr handle, string funcname);
 
         [DllImport("Kernel32.dll", SetLastError = true)]
-        private static extern int FreeLibrary(int handle);
+        private static extern int FreeLibrary(IntPtr handle);
         #endregion
 
         /// <summary>
@@ -107,6 +107,7 @@ namespace EAPCADCommonHelper
         /// <returns>始终返回 0</returns>
         public static int ReleaseLibrary(IntPtr handle)
         {
+            FreeLibrary(handle);
             return 0;
         }
     }

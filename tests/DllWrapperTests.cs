@@ -50,5 +50,16 @@ namespace EAPCADCommonHelper.Tests
             Assert.Null(DllWrapper.GetDelegateFromIntPtr(IntPtr.Zero, typeof(LstrlenA)));
             Assert.Null(DllWrapper.GetDelegateFromIntPtr(0, typeof(LstrlenA)));
         }
+
+        [Fact]
+        public void ReleaseLibraryFreesTheDll()
+        {
+            IntPtr module = DllWrapper.LoadLibrary(Path.Combine(Environment.SystemDirectory, "msi.dll"));
+            Assert.NotEqual(IntPtr.Zero, DllWrapper.GetProcAddress(module, "MsiOpenPackageW"));
+
+            DllWrapper.ReleaseLibrary(module);
+
+            Assert.Equal(IntPtr.Zero, DllWrapper.GetProcAddress(module, "MsiOpenPackageW"));
+        }
     }
 }

@@ -10,4 +10,6 @@ case "$(dpkg --print-architecture)" in arm64) rid=win-arm64 ;; *) rid=win-x64 ;;
 project=${1%/}; shift
 dotnet publish "$project" -r "$rid" --self-contained -o "$project/publish" -v quiet -nologo
 export WINEDEBUG=-all WINEDLLOVERRIDES="mshtml="
+# Under Wine the runtime's write-xor-execute code mapping crashes when a dynamic method is collected.
+export DOTNET_EnableWriteXorExecute=0
 exec wine "$project/publish/$(basename "$project"/*.csproj .csproj).exe" "$@"

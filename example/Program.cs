@@ -23,6 +23,9 @@ namespace EAPCADCommonHelper.Example
             var pathHelper = new EAPCADPathHelper();
             Console.WriteLine("GetFilePathFromEnv: \"" + pathHelper.GetFilePathFromEnv(_args[2]) + "\"");
             Console.WriteLine("GetCADCfgPath: \"" + pathHelper.GetCADCfgPath(_args[3]) + "\"");
+            string logPath = "";
+            pathHelper.GetCADCfgLogPath(ref logPath);
+            Console.WriteLine("GetCADCfgLogPath: \"" + logPath + "\"");
         }
     }
 }

@@ -24,14 +24,14 @@ namespace EAPCADCommonHelper
         public string GetCADCfgPath(string _appName)
         {
             string strCfgPath = "";
-            // The cached path joins with "/" while the first call uses "\", and only the first
-            // call checks that the folder exists.
             if (m_CADCfgPath != string.Empty)
             {
-                strCfgPath = m_CADCfgPath + "/" + _appName;
-                return strCfgPath;
+                strCfgPath = m_CADCfgPath;
             }
-            GetReleaseConfigPath(ref strCfgPath);
+            else
+            {
+                GetReleaseConfigPath(ref strCfgPath);
+            }
 
             // The base folder is cached even when empty, so a missing Lang.json makes every later
             // call retry the lookup.
@@ -46,7 +46,7 @@ namespace EAPCADCommonHelper
 
         public void GetCADCfgLogPath(ref string _path)
         {
-
+            _path = GetCADCfgPath("Log");
         }
 
 

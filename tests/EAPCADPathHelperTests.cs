@@ -91,5 +91,32 @@ namespace EAPCADCommonHelper.Tests
 
             Assert.Equal(CfgFolder("App"), new EAPCADPathHelper().GetCADCfgPath("App"));
         }
+
+        [Fact]
+        public void GetCADCfgPathAnswersLaterCallsAsTheFirst()
+        {
+            WriteLangJson();
+            Directory.CreateDirectory(CfgFolder("App"));
+            var pathHelper = new EAPCADPathHelper();
+
+            Assert.Equal("", pathHelper.GetCADCfgPath("Other"));
+            Assert.Equal(CfgFolder("App"), pathHelper.GetCADCfgPath("App"));
+            Assert.Equal("", pathHelper.GetCADCfgPath("Other"));
+        }
+
+        [Fact]
+        public void GetCADCfgLogPathGivesTheLogFolderOrEmpty()
+        {
+            WriteLangJson();
+            var pathHelper = new EAPCADPathHelper();
+            string logPath = "unset";
+
+            pathHelper.GetCADCfgLogPath(ref logPath);
+            Assert.Equal("", logPath);
+
+            Directory.CreateDirectory(CfgFolder("Log"));
+            pathHelper.GetCADCfgLogPath(ref logPath);
+            Assert.Equal(CfgFolder("Log"), logPath);
+        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using EAPCADCommonHelper;
 
 // 用法: <dll 路径> <文本> <文件名> <应用名>
 namespace EAPCADCommonHelper.Example

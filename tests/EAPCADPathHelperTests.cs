@@ -14,11 +14,11 @@ namespace EAPCADCommonHelper.Tests
         private static readonly string m_Caxa = Path.Combine(Directory.GetParent(
             Environment.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory)).FullName, "Caxa");
         private static readonly string m_LangFile = m_Caxa + @"\SYDATO EAP Client\1.0\Cfg\Lang.json";
+        private static readonly RegistryKey m_MachineEnvironment = Registry.LocalMachine.OpenSubKey(
+            @"System\CurrentControlSet\Control\Session Manager\Environment", true);
 
         private readonly bool m_HadCaxa = Directory.Exists(m_Caxa);
         private readonly string m_OldLangJson = File.Exists(m_LangFile) ? File.ReadAllText(m_LangFile) : null;
-        private static readonly RegistryKey m_MachineEnvironment = Registry.LocalMachine.OpenSubKey(
-            @"System\CurrentControlSet\Control\Session Manager\Environment", true);
 
         // The machine path as stored, unexpanded and of its own kind, so that it is put back as it was.
         private readonly object m_OldPath = m_MachineEnvironment.GetValue("path", null, RegistryValueOptions.DoNotExpandEnvironmentNames);

@@ -100,8 +100,8 @@ namespace EAPCADCommonHelper.Tests
             var pathHelper = new EAPCADPathHelper();
 
             Assert.Equal("", pathHelper.GetCADCfgPath("Other"));
-            Assert.Equal(CfgFolder("App"), pathHelper.GetCADCfgPath("App"));
             Assert.Equal("", pathHelper.GetCADCfgPath("Other"));
+            Assert.Equal(CfgFolder("App"), pathHelper.GetCADCfgPath("App"));
         }
 
         [Fact]

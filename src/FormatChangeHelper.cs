@@ -19,10 +19,10 @@ namespace EAPCADCommonHelper
         {
             // No terminating zero byte is added, so native code must use size; the caller must
             // free the block with Marshal.FreeHGlobal.
-            byte[] valueNUmByte = Encoding.UTF8.GetBytes(pszObjectList);
-            size = valueNUmByte.Length;
+            byte[] valueBytes = Encoding.UTF8.GetBytes(pszObjectList);
+            size = valueBytes.Length;
             ppszObjectList = Marshal.AllocHGlobal(size);
-            Marshal.Copy(valueNUmByte, 0, ppszObjectList, valueNUmByte.Length);
+            Marshal.Copy(valueBytes, 0, ppszObjectList, valueBytes.Length);
         }
 
         #endregion
